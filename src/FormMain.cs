@@ -160,7 +160,6 @@ namespace RegisterNetDll
 		bool RegisterOne(string file, AssemblyRegistrationFlags regflags)
 		{
 			string szFileName = System.Windows.Forms.Application.StartupPath + "\\" + file;
-			Assembly pAssembly = Assembly.LoadFrom(szFileName);
 
 			RegistrationServices pRegSvcs = new RegistrationServices();
 
@@ -169,6 +168,8 @@ namespace RegisterNetDll
 			bool bResult = true;
 			try
 			{
+				// A missing or unloadable file is reported in its row like any other failure.
+				Assembly pAssembly = Assembly.LoadFrom(szFileName);
 				// RegisterAssembly returns false without throwing when the assembly has no types
 				// to register, which is reported as a failure.
 				if(pRegSvcs.RegisterAssembly(pAssembly, regflags))
@@ -324,6 +325,7 @@ namespace RegisterNetDll
 
 					szOutStr = szOut;
 				}
+				p.Dispose();
 			}
 			catch(Exception ex)
 			{
@@ -353,9 +355,10 @@ namespace RegisterNetDll
 			// Clears earlier rows so a repeated run shows only the new results.
 			this.m_list.Items.Clear();
 
-			// The result is ignored here, so the completion message appears even when some entries
-			// failed.
-			RegisterAll();
+			// The completion message is shown only when every entry succeeded; the list shows any
+			// failure.
+			if(RegisterAll())
+				return;
 
 			if(NetTools.Tools.IsLangKorean())
 				MessageBox.Show(this, "등록을 마쳤습니다.");

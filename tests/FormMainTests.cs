@@ -95,6 +95,20 @@ namespace RegisterNetDll.Tests
 		}
 
 		[Fact]
+		public void RegisterGivesAFailedRowWhenTheDllIsMissing()
+		{
+			// Mono's LoadFrom keeps ExcelReportData.dll once an earlier test has loaded it, so a
+			// name that no test makes stands for the missing file.
+			using(FormMain pForm = new FormMain())
+			{
+				MethodInfo pRegisterOne = typeof(FormMain).GetMethod("RegisterOne", BindingFlags.NonPublic | BindingFlags.Instance);
+				Assert.False((bool)pRegisterOne.Invoke(pForm, new object[] { "Missing.dll", System.Runtime.InteropServices.AssemblyRegistrationFlags.SetCodeBase }));
+				Assert.Equal("Failed", Rows(pForm)[0].SubItems[1].Text);
+				Assert.NotEqual("", Rows(pForm)[0].SubItems[2].Text);
+			}
+		}
+
+		[Fact]
 		public void AutoClosesTheWindowWhenBothSucceed()
 		{
 			FormMain.sArgs = new string[] { "AUTO" };
