@@ -311,7 +311,7 @@ namespace RegisterNetDll
 				}
 				else
 				{
-					string szOut = p.StandardError.ReadToEnd();
+					szOutStr = p.StandardError.ReadToEnd();
 					bResult = false;
 
 					if(NetTools.Tools.IsLangKorean())
@@ -322,8 +322,6 @@ namespace RegisterNetDll
 						szResult = "失败";
 					else
 						szResult = "Failed";
-
-					szOutStr = szOut;
 				}
 				p.Dispose();
 			}
