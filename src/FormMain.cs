@@ -268,16 +268,14 @@ namespace RegisterNetDll
 
 		bool RegisterAll()
 		{
-			bool bResult1 = false;
+			bool bFailed = false;
 			// Returns true when any registration failed and false only when every one succeeded,
 			// so callers must read the result inverted.
-			bool bResult = RegisterOne("ExcelReportData.dll", AssemblyRegistrationFlags.SetCodeBase);
-			if(!bResult)
-				bResult1 = true;
-			bResult = RegisterComComponent("ActiveX\\WebView2AcitveX.ocx");
-			if(!bResult)
-				bResult1 = true;
-			return bResult1;
+			if(!RegisterOne("ExcelReportData.dll", AssemblyRegistrationFlags.SetCodeBase))
+				bFailed = true;
+			if(!RegisterComComponent("ActiveX\\WebView2AcitveX.ocx"))
+				bFailed = true;
+			return bFailed;
 		}
 		bool RegisterComComponent(string file)
 		{
